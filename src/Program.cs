@@ -46,13 +46,13 @@ namespace BTSerialPorts
                         // Stays empty when the device name holds no COMn text, so the written line
                         // then ends with ", ".
                         string portname = "";
-                        m = regex.Match(name);
+                        m = regex.Match(name ?? "");
                         if (m.Success) {
                             portname = m.Groups[1].ToString();
                         }
 
                         // sanity-check the hex address
-                        if (Convert.ToUInt64(hexaddr, 16) != 0) {
+                        if (UInt64.TryParse(hexaddr, System.Globalization.NumberStyles.HexNumber, null, out ulong addr) && addr != 0) {
                             string dec = GetBluetoothRegistryName(hexaddr);
 
                             btserialports.Add(dec +", " +portname);
