@@ -26,10 +26,10 @@ namespace BTSerialPorts
             Regex regex = new Regex(@"(COM\d+)");
             List<string> btserialports = new List<string>();
             ManagementObjectSearcher mosearcher = new ManagementObjectSearcher("SELECT * FROM Win32_PnPEntity");
-            foreach (ManagementObject share in mosearcher.Get()) {
-                string name = share["Name"] as string;
-                string guid = share["ClassGuid"] as string;
-                string devid = share["DeviceID"] as string;
+            foreach (ManagementObject device in mosearcher.Get()) {
+                string name = device["Name"] as string;
+                string guid = device["ClassGuid"] as string;
+                string devid = device["DeviceID"] as string;
 
                 if (guid != null && devid != null && String.Equals(guid, "{4d36e978-e325-11ce-bfc1-08002be10318}", StringComparison.InvariantCulture)) {
                     // first determine whether it's a serial port at all
