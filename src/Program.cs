@@ -39,8 +39,8 @@ namespace BTSerialPorts
                     if (devid_parts.Length >= 4) {
                         // Keeps the last '&'-separated field of the device ID up to its first '_';
                         // that text is the registry subkey looked up for the device's name.
-                        string[] devidpart_2 = devid_parts[devid_parts.Length - 1].Split('_');
-                        string hexaddr = devidpart_2[0];
+                        string[] lastfield_parts = devid_parts[devid_parts.Length - 1].Split('_');
+                        string hexaddr = lastfield_parts[0];
 
                         Match m;
                         // Stays empty when the device name holds no COMn text, so the written line
