@@ -69,8 +69,7 @@ namespace BTSerialPorts
             string key = String.Format(@"{0}\{1}", registry_path, address);
             using (Microsoft.Win32.RegistryKey dev = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(key)) {
                 if (dev != null) {
-                    var o = dev.GetValue("Name");
-                    byte[] name8 = o as byte[];
+                    byte[] name8 = dev.GetValue("Name") as byte[];
                     if (name8 != null) {
                         dec = Encoding.ASCII.GetString(name8);
                         // Drops the final character of the decoded name, so a value of N bytes
